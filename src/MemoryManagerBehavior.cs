@@ -310,14 +310,12 @@ public class MemoryManagerBehavior : MonoBehaviour
             return;
         }
         
-        // The blueprint is spent before checking whether a recipe is left, so a click with none
-        // left still costs one.
-        UpdateInventory(CardCategory.BLUEPRINT, -1);
         //Instanciate new CraftingElementBehavior
         if(this.elementToDiscover.Count < 1) {
             Debug.LogError("there is no new recipe to unlock. ");
             return;
         }
+        UpdateInventory(CardCategory.BLUEPRINT, -1);
         var card = this.elementToDiscover[0];
         CraftingElementBehavior elem = Instantiate(craftingElementPrefab);
         CraftDelegate cb = new CraftDelegate(Craft);
