@@ -89,6 +89,13 @@ public static class GameScene {
     }
 
     /// <summary>
+    /// Each row of a grid as the screen shows it, in order.
+    /// </summary>
+    public static List<string> Rows(Component grid) {
+        return grid.transform.Cast<Transform>().Select(Describe).ToList();
+    }
+
+    /// <summary>
     /// A row as the screen shows it: its icons' sprite names in brackets and its texts, in order.
     /// </summary>
     public static string Describe(Transform node) {

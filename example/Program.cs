@@ -50,8 +50,8 @@ void Print(bool pool) {
 
 void PrintRows(string title, Component grid) {
     Console.WriteLine(title + ":");
-    int index = 0;
-    foreach (Transform row in grid.transform) {
-        Console.WriteLine($"  {index++}: " + GameScene.Describe(row));
+    List<string> rows = GameScene.Rows(grid);
+    for (int index = 0; index < rows.Count; index++) {
+        Console.WriteLine($"  {index}: " + rows[index]);
     }
 }

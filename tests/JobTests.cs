@@ -26,10 +26,6 @@ public class JobTests {
 
     List<ResourceTileBehavior> Tiles => GameScene.Children<ResourceTileBehavior>(this.manager.tGrid);
 
-    static List<string> Rows(Component grid) {
-        return grid.transform.Cast<Transform>().Select(GameScene.Describe).ToList();
-    }
-
     static int Pairs(IEnumerable<Card> cards) {
         return cards.GroupBy(card => card).Sum(same => same.Count() / 2);
     }
@@ -93,7 +89,7 @@ public class JobTests {
         GameScene.Run(0.3f);
         Assert.Equal(new[] { "..", ".." }, pair.Select(GameScene.Shows));
         string category = pair[0].mCard.category.ToString();
-        Assert.Equal(new[] { $"[{category}] {category} 1" }, Rows(this.manager.gridInventory));
+        Assert.Equal(new[] { $"[{category}] {category} 1" }, GameScene.Rows(this.manager.gridInventory));
 
         Click(pair[0]);
         Assert.Equal((0, ".."), (this.manager.indexMatchedTiles, GameScene.Shows(pair[0])));
@@ -129,15 +125,15 @@ public class JobTests {
         this.manager.AddAMatchToInventory(CardCategory.BLUEPRINT);
         this.manager.AddAMatchToInventory(CardCategory.BLUEPRINT);
         InventoryElementBehavior blueprints = Unlock();
-        Assert.Equal(new[] { "[BLUEPRINT] BLUEPRINT 2" }, Rows(this.manager.gridInventory));
-        Assert.Equal(new[] { "[FABRIC] [YARN] 2" }, Rows(this.manager.gridCrafting));
+        Assert.Equal(new[] { "[BLUEPRINT] BLUEPRINT 2" }, GameScene.Rows(this.manager.gridInventory));
+        Assert.Equal(new[] { "[FABRIC] [YARN] 2" }, GameScene.Rows(this.manager.gridCrafting));
         Assert.Equal(2, this.manager.resourcesDiscovered.Count(entry => entry.element == Card.BLUEPRINT && entry.parameter == PoolParameter.CRAFTABLE));
         Press(blueprints);
-        Assert.Equal("[PICKAXE] [WOOD] 3 [GEM] 3", Rows(this.manager.gridCrafting)[1]);
+        Assert.Equal("[PICKAXE] [WOOD] 3 [GEM] 3", GameScene.Rows(this.manager.gridCrafting)[1]);
 
         Press(blueprints);
-        Assert.Equal(new[] { "[BLUEPRINT] BLUEPRINT 1" }, Rows(this.manager.gridInventory));
-        Assert.Equal(2, Rows(this.manager.gridCrafting).Count);
+        Assert.Equal(new[] { "[BLUEPRINT] BLUEPRINT 1" }, GameScene.Rows(this.manager.gridInventory));
+        Assert.Equal(2, GameScene.Rows(this.manager.gridCrafting).Count);
         Assert.Contains("there is no new recipe to unlock.", this.log.ToString());
     }
 
@@ -145,8 +141,8 @@ public class JobTests {
     public void WithNoBlueprintLeftNothingIsUnlocked() {
         InventoryElementBehavior blueprints = Unlock();
         Press(blueprints);
-        Assert.Equal(new[] { "[BLUEPRINT] BLUEPRINT 0" }, Rows(this.manager.gridInventory));
-        Assert.Single(Rows(this.manager.gridCrafting));
+        Assert.Equal(new[] { "[BLUEPRINT] BLUEPRINT 0" }, GameScene.Rows(this.manager.gridInventory));
+        Assert.Single(GameScene.Rows(this.manager.gridCrafting));
         Assert.Contains("You don't have any blueprint left!", this.log.ToString());
     }
 
@@ -157,11 +153,11 @@ public class JobTests {
         this.manager.AddAMatchToInventory(CardCategory.YARN);
         CraftingElementBehavior fabric = GameScene.Children<CraftingElementBehavior>(this.manager.gridCrafting)[0];
         Press(fabric);
-        Assert.Equal("[YARN] YARN 0", Rows(this.manager.gridInventory)[1]);
+        Assert.Equal("[YARN] YARN 0", GameScene.Rows(this.manager.gridInventory)[1]);
         Assert.Single(this.manager.resourcesDiscovered, entry => entry.element == Card.FABRIC && entry.parameter == PoolParameter.CRAFTABLE);
 
         Press(fabric);
-        Assert.Equal("[YARN] YARN 0", Rows(this.manager.gridInventory)[1]);
+        Assert.Equal("[YARN] YARN 0", GameScene.Rows(this.manager.gridInventory)[1]);
         Assert.Single(this.manager.resourcesDiscovered, entry => entry.element == Card.FABRIC);
         Assert.Contains("Not enough resource to craft FABRIC", this.log.ToString());
     }
@@ -174,8 +170,8 @@ public class JobTests {
             GameScene.Run(0.5f);
         }
         string[] basic = { "WOOD1", "WOOD2", "WOOD3", "YARN1", "GEM1", "GEM2", "GEM3", "HERB1", "HERB2" };
-        Assert.Equal(basic.Select(name => $"[{name}] {name}"), Rows(this.manager.gridPoolIllimited));
-        Assert.Equal(new[] { "[BLUEPRINT] BLUEPRINT", "[BLUEPRINT] BLUEPRINT" }, Rows(this.manager.gridPoolLimited));
+        Assert.Equal(basic.Select(name => $"[{name}] {name}"), GameScene.Rows(this.manager.gridPoolIllimited));
+        Assert.Equal(new[] { "[BLUEPRINT] BLUEPRINT", "[BLUEPRINT] BLUEPRINT" }, GameScene.Rows(this.manager.gridPoolLimited));
     }
 
     [Fact]
