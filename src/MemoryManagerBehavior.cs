@@ -397,7 +397,7 @@ public class MemoryManagerBehavior : MonoBehaviour
                 }
                 MatchTiles();
             }
-        }else if(elem.sTileState == TILE_STATE.MATCHED) {
+        }else if(elem.sTileState == TILE_STATE.MATCHED && matchedTiles.Contains(elem)) {
             elem.ChangeState();
             indexMatchedTiles--;
             matchedTiles.Remove(elem);

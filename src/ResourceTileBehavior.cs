@@ -38,13 +38,19 @@ public class ResourceTileBehavior : MonoBehaviour
     public void Initialize(){
         tEmpty = Resources.Load<Transform>("Prefabs/EmptyResource");
         tHidden = Resources.Load<Transform>("Prefabs/HiddenResource");
-        // The revealed view is one instance per tile, re-parented under the tile when shown,
-        // unlike the shared empty and hidden prefabs.
+        // The revealed view is one instance per tile, copied under the tile when shown and
+        // destroyed with it, unlike the shared empty and hidden prefabs.
         tRevealed = Instantiate(Resources.Load<Transform>("Prefabs/MatchedResource"));
 
         // Starting in EMPTY lets RefreshDisplay proceed at once and show the hidden face.
         sTileState = TILE_STATE.EMPTY;
         RefreshMatched();
+    }
+
+    void OnDestroy() {
+        if(tRevealed != null) {
+            Destroy(tRevealed.gameObject);
+        }
     }
 
     public void RefreshMatched() {

@@ -86,6 +86,8 @@ public class JobTests {
         pair[1].OnClickEvent();
         GameScene.Run(0.1f);
         Assert.Equal(pair[1].mCard.imageName, GameScene.Shows(pair[1]));
+        // A click while the pair waits to clear changes nothing.
+        pair[1].OnClickEvent();
         GameScene.Run(0.3f);
         Assert.Equal(new[] { "..", ".." }, pair.Select(GameScene.Shows));
         string category = pair[0].mCard.category.ToString();
