@@ -58,15 +58,15 @@ public class Card {
     /// Only craftable categories map back to a card; any other category logs an error and yields
     /// null, which Craft would then add to the pool.
     /// </summary>
-    static internal Card GetCardFromCardCategory(CardCategory name)
+    static internal Card GetCardFromCardCategory(CardCategory category)
     {
-        switch(name) {
+        switch(category) {
             case CardCategory.FABRIC:
                 return Card.FABRIC;
             case CardCategory.PICKAXE :
                 return Card.PICKAXE;
             default :
-                UnityEngine.Debug.LogError("GetCardFromString, not found "+name.ToString());
+                UnityEngine.Debug.LogError("GetCardFromString, not found "+category.ToString());
                 return null;
         }
     }

@@ -139,15 +139,15 @@ public class MemoryManagerBehavior : MonoBehaviour
        
        Transform goGrid = tGrid.transform;
         for(int i = 0; i < nbColumns * nbRows; ++i) {
-            ResourceTileBehavior tpF = Instantiate(tFullCard);
-            tpF.sTileState = TILE_STATE.HIDDEN;
+            ResourceTileBehavior tile = Instantiate(tFullCard);
+            tile.sTileState = TILE_STATE.HIDDEN;
             int index = Random.Range(0, tmp.Count);
             
-            tpF.mCard = tmp[index];
+            tile.mCard = tmp[index];
             // Removing each dealt card ensures every card in the list lands on exactly one tile.
             tmp.RemoveAt(index);
-            tpF.Initialize();
-            tpF.transform.SetParent(goGrid, false);
+            tile.Initialize();
+            tile.transform.SetParent(goGrid, false);
         }
     }
 
