@@ -37,8 +37,8 @@ while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
 
 void Print(bool pool) {
     List<ResourceTileBehavior> tiles = GameScene.Children<ResourceTileBehavior>(manager.tGrid);
-    for (int row = 0; row < tiles.Count; row += 5) {
-        Console.WriteLine($"{row,2}: " + string.Join(" ", tiles.Skip(row).Take(5).Select(tile => GameScene.Shows(tile).PadRight(9))).TrimEnd());
+    for (int row = 0; row < tiles.Count; row += manager.nbColumns) {
+        Console.WriteLine($"{row,2}: " + string.Join(" ", tiles.Skip(row).Take(manager.nbColumns).Select(tile => GameScene.Shows(tile).PadRight(9))).TrimEnd());
     }
     PrintRows("Inventory", manager.gridInventory);
     PrintRows("Crafting", manager.gridCrafting);
